@@ -10,7 +10,6 @@ public class Ad2Btn : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		AdConf            = null;
 		AppDataPath       = Application.persistentDataPath;
 		_soundScript      = SoundScript.GetInstance();
 

@@ -129,6 +129,10 @@ namespace Common.Managers {
 		public void CallResultHandlersIfDownloaded() {
 			while (this.fileDownloadsResults.Count > 0) {
 				FileDownloadInfo fi = this.fileDownloadsResults.Dequeue();
+				// Cached before the handlers run, so a handler that asks for the same file again gets it.
+				if(fi._result) {
+					SetFileCache(fi._uri, fi._localpath);
+				}
 				Delegate handlers;
 				if(fileDownloadDelegates.TryGetValue(fi._uri, out handlers) && handlers != null) {
 					((FileDownloadHandler)handlers)(this, fi._result, fi._uri, fi._localpath);
@@ -139,9 +143,6 @@ namespace Common.Managers {
 				}
 				
 				OnFileDownloaded(fi._uri, fi._localpath, fi._result);
-				if(fi._result) {
-					SetFileCache(fi._uri, fi._localpath);
-				}
 			}
 			
 			if(_downloadingCicleEnded) {
@@ -175,6 +176,7 @@ namespace Common.Managers {
 					this.fileDownloadsResults.Enqueue(fi);
 				} else {
 					fi._result = false;
+					this.fileDownloadsResults.Enqueue(fi);
 					if(fi._isRetry == true) {
 						failDownloadList.Add(fi);
 					}

@@ -72,9 +72,11 @@ namespace Assets.Scripts.DayLevelsManagerNS {
 		/// <summary>
 		/// таймер для скачивания уровней
 		/// </summary>
-		private static Timer pastTimer;
+		private static Timer pastTimer = new Timer(TimerCallbackPast);
 
-		private static Timer futureTimer;
+		private static Timer futureTimer = new Timer(TimerCallback);
+
+		private static Timer updateTimer = new Timer(TimerCallbackUpdateLevels);
 
 		private DayLevelsManager () {}
 
@@ -91,6 +93,8 @@ namespace Assets.Scripts.DayLevelsManagerNS {
 
 			_lastDate = new DateTime(DateTime.Today.Year,DateTime.Today.Month,DateTime.Today.Day,0,0,0,0);
 			futureTimer.Change(DLM_10sec, DLM_30sec);
+
+			updateTimer.Change(DLM_30sec, DLM_1hour);
 
 		}
 
@@ -403,6 +407,7 @@ namespace Assets.Scripts.DayLevelsManagerNS {
 		/// <param name="fname">Fname.</param>
 		public static void Run(String fname) {
 
+			_dict.Clear();
 			Init(fname);
 
 

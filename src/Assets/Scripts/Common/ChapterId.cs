@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Common
+{
+    public enum ChapterId
+    {
+        Championship
+    }
+}
