@@ -39,6 +39,7 @@ public static class Example
             Console.WriteLine("screens: promo promo2 advert analytics levels championship daily newsbtn news avatar profile social keyboard back");
             return 1;
         }
+        Console.WriteLine("> start");
         Start();
         Build(args[0]);
         Step("start");
@@ -69,6 +70,7 @@ public static class Example
     public static void Perform(string action)
     {
         string name = action.Split(':')[0], arg = action.Contains(':') ? action.Substring(name.Length + 1) : null;
+        Console.WriteLine("> " + action);
         if (name == "tap" || name == "tapoff") Host.Tap(GameObject.Find(arg), name == "tap");
         else if (name == "escape") Host.PressKey(KeyCode.Escape);
         else if (name == "pause") { Host.Pause(true); Host.Pause(false); }
@@ -287,7 +289,7 @@ public static class Example
     }
 
     /// <summary>ActivateTimerCallback as the game calls it on start; the other public calls as actions.
-    /// The screen lists the files in persistent data.</summary>
+    /// The screen lists the day-level and update files in persistent data.</summary>
     static void Daily()
     {
         DayLevelsManager.ActivateTimerCallback();
@@ -297,7 +299,7 @@ public static class Example
         actions["sync"] = arg => Console.WriteLine("SyncWebRequest " + arg + ": " + new SyncWebRequest(ServerUrl + arg).DownloadData().Length + " bytes");
         status = () =>
         {
-            foreach (string file in Directory.GetFiles(Application.persistentDataPath).OrderBy(f => f)) Console.WriteLine("file " + Path.GetFileName(file));
+            foreach (string file in Directory.GetFiles(Application.persistentDataPath).Select(Path.GetFileName).Where(f => f.Contains("day") || f.Contains("pdate")).OrderBy(f => f)) Console.WriteLine("file " + file);
             string path = DayLevelsManager.GetLevelFilePath(first, 0);
             Console.WriteLine("GetLevelFilePath(2117-01-03) = " + path);
             Console.WriteLine("IsExistLevelThisDate: today=" + DayLevelsManager.IsExistLevelThisDate(DateTime.Today, 0) + " 2117-01-03=" + DayLevelsManager.IsExistLevelThisDate(first, 0) + " 2117-01-04=" + DayLevelsManager.IsExistLevelThisDate(first.AddDays(1), 0));

@@ -86,3 +86,15 @@ public static class Harness
         }
     }
 }
+
+public static class Output
+{
+    /// <summary>What an action of a run printed, from its "> action" line to the next action.</summary>
+    public static string Part(this string output, string action)
+    {
+        int start = output.IndexOf("> " + action + "\n");
+        Assert.True(start >= 0, "no action " + action + " in:\n" + output);
+        int end = output.IndexOf("\n> ", start + 1);
+        return end < 0 ? output.Substring(start) : output.Substring(start, end - start);
+    }
+}
