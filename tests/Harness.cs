@@ -31,6 +31,7 @@ public static class Harness
         ServerUrl = app.Urls.First() + "/";
         Environment.SetEnvironmentVariable("SERVER_URL", ServerUrl);
         Environment.SetEnvironmentVariable("DATA_DIR", Persistent);
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Root, true);
     }
 
     /// <summary>Puts a file into the server's data folder.</summary>
