@@ -77,11 +77,10 @@ namespace UnityEngine
     {
         Rect area = new Rect(0, 0, 100, 100);
         public Rect rect { get { return area; } }
-        public Texture2D texture { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
         {
-            return new Sprite { texture = texture, area = rect, name = string.Format("{0}x{1}", rect.width, rect.height) };
+            return new Sprite { area = rect, name = string.Format("{0}x{1}", rect.width, rect.height) };
         }
     }
 

@@ -232,7 +232,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return position; } set { position = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Vector3 localEulerAngles { get { return euler; } }
         public Transform root { get { return parent == null ? this : parent.root; } }
 
         public void Rotate(Vector3 angles) { euler = new Vector3(euler.x + angles.x, euler.y + angles.y, (euler.z + angles.z) % 360); }
