@@ -103,8 +103,7 @@ namespace UnityEngine
 
         public bool OverlapPoint(Vector2 point)
         {
-            Vector3 p = new Vector3();
-            for (Transform t = transform; t != null; t = t.parent) p = new Vector3(p.x + t.localPosition.x, p.y + t.localPosition.y);
+            Vector3 p = transform.worldPosition;
             return Math.Abs(point.x - p.x) <= size.x / 2 && Math.Abs(point.y - p.y) <= size.y / 2;
         }
     }

@@ -65,9 +65,10 @@ namespace UnityEngine
             map[go] = copy;
             foreach (Component c in go.components)
             {
-                Component n = c is Transform ? copy.transform : (Component)Activator.CreateInstance(c.GetType());
+                Component n;
                 if (c is RectTransform) n = copy.AddComponent<RectTransform>();
-                else if (!(c is Transform)) copy.Attach(n);
+                else if (c is Transform) n = copy.transform;
+                else copy.Attach(n = (Component)Activator.CreateInstance(c.GetType()));
                 map[c] = n;
             }
             if (parent != null) copy.transform.SetParent(parent);
@@ -156,7 +157,7 @@ namespace UnityEngine
         {
             string[] parts = path.Split('/');
             foreach (GameObject root in Host.Roots())
-                if (root.name == parts[0] && root.activeInHierarchy)
+                if (root.name == parts[0])
                 {
                     Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
                     if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
@@ -233,6 +234,16 @@ namespace UnityEngine
         public Vector3 localPosition { get { return position; } set { position = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
         public Transform root { get { return parent == null ? this : parent.root; } }
+
+        /// <summary>The sum of the local positions up to the root; scale and rotation are left out.</summary>
+        internal Vector3 worldPosition
+        {
+            get
+            {
+                Vector3 p = parent == null ? new Vector3() : parent.worldPosition;
+                return new Vector3(p.x + position.x, p.y + position.y);
+            }
+        }
 
         public void Rotate(Vector3 angles) { euler = new Vector3(euler.x + angles.x, euler.y + angles.y, (euler.z + angles.z) % 360); }
 

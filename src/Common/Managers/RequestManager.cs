@@ -54,11 +54,7 @@ namespace Common.Managers {
 		protected IEnumerator Request(string url, RequestResultHandler handler) {
 			WWW www = new WWW(url);
 			yield return www;
-			if (www.error == null) {
-				handler(new Result(www.text, false, null));
-			} else {
-				handler(new Result(www.text, true, www.error));
-			}
+			handler(new Result(www.text, www.error != null, www.error));
 		}
 
 		/// <summary>
