@@ -103,7 +103,7 @@ public class LeaderBoardScene : BaseContentPanel {
 
       // Reached only when no tournament is active; the upcoming one shows days until its start
       // date.
-      ChampionshipManager.ChampionshipInfo waitInfo = ChampionshipManager.instance.GetWaitChampionShip();
+      ChampionshipManager.ChampionshipInfo waitInfo = ChampionshipManager.instance != null ? ChampionshipManager.instance.GetWaitChampionShip() : null;
       if (waitInfo != null) {
         CurChampionshipPanel.SetActive(true);
         CurChampionshipTitle.text = waitInfo.nameCup;

@@ -16,6 +16,7 @@ public class UserManager : MonoBehaviour {
     protected const string USERPREFS_RESULTS = "user_results";
     protected const string AVAFILE = "my_avatar_settings.png";
     protected const string RESULT_SEPARATOR = "###";
+    protected static bool sending;
 
     public static void SaveUserName(string name) {
         PlayerPrefs.SetString(USERPREFS_NAME, name);
@@ -85,11 +86,11 @@ public class UserManager : MonoBehaviour {
         PlayerPrefs.SetString(USERPREFS_RESULTS, result);
         PlayerPrefs.Save();
         // Sending starts straight away; if no request manager exists yet, the result simply stays
-        // queued.
+        // queued, and while an earlier result is being sent it goes after it.
         SendResults();
     }
     protected static void SendResults() {
-        if (Common.Managers.RequestManager.instance != null) {
+        if (Common.Managers.RequestManager.instance != null && !sending) {
             string str = PlayerPrefs.GetString(USERPREFS_RESULTS);
             if (str != null && str.Length > 0) {
                 // Only the first queued result is sent per request; the response handler removes
@@ -107,12 +108,14 @@ public class UserManager : MonoBehaviour {
                             parameters.Add(data[0], data[1]);
                         }
                     }
+                    sending = true;
                     Common.Managers.RequestManager.instance.MakeGetRequest("result/set", parameters, OnRequestHandler);
                 }
             }
         }
     }
     protected static void OnRequestHandler(Common.Managers.RequestManager.Result res) {
+        sending = false;
         if (!res.isError || res.isErrorResult) { // в случае ошибки соединения с сервером нет смысла удалять результат
             // удаляем с пользовательских результатов с PlayerPrefs
             string str = PlayerPrefs.GetString(USERPREFS_RESULTS);

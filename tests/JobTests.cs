@@ -92,6 +92,12 @@ public class JobTests
         Assert.Contains("Championship/CurPanel/Title text=\"Winter Cup\"", offline);
         Assert.Contains("LoadLevel: Authorization", offline);
         Assert.Contains("LoadLevel: MainMenu", Harness.Run("down", "championship", "tap:Championship/Back"));
+        Harness.Fresh();
+        Example.Build("championship");
+        Host.Settle();
+        UnityEngine.Object.Destroy(ChampionshipManager.instance.gameObject);
+        string resumed = Harness.Capture(() => { Example.Perform("skip:11"); Example.Perform("pause"); });
+        Assert.Contains("Championship/CurPanel/Info text=\"Soon\"", resumed.Part("pause"));
     }
 
     [Fact]
@@ -192,6 +198,12 @@ public class JobTests
         Assert.True(online.IndexOf("numLevel=3") < online.IndexOf("numLevel=4"));
         Assert.Contains("result/set?idCup=2&numLevel=4&hints=1&moves=20&combination=def", online);
         Assert.Contains("queued results: \n", online);
+        Harness.Fresh();
+        Example.Build("profile");
+        string sent = Harness.Capture(() => { UserManager.AddResult("2", "5", 0, 9, 0, "ghi"); UserManager.AddResult("2", "6", 0, 9, 0, "jkl"); Host.Settle(); });
+        Assert.Single(Regex.Matches(sent, "GET http.*numLevel=5"));
+        Assert.Single(Regex.Matches(sent, "GET http.*numLevel=6"));
+        Assert.Equal("", PlayerPrefs.GetString("user_results"));
     }
 
     [Fact]
