@@ -93,7 +93,7 @@ namespace Common {
 				if(success == true) {
 					try {
 						Texture2D text = LoadTexture(localpath);
-						if(text != null || (text.width == 8 && text.height == 8)) {
+						if(text != null && !(text.width == 8 && text.height == 8)) {
 							spriteToSet = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(0, 0));
 
 						}

@@ -347,7 +347,7 @@ namespace Assets.Scripts.DayLevelsManagerNS {
 			byte[] data = new byte[response.ContentLength];
 			using (Stream receiveStream = response.GetResponseStream())
 			{
-				receiveStream.Read(data, 0, data.Length);
+				receiveStream.ReadExactly(data, 0, data.Length);
 			}
 			_data = data;
 		}
@@ -442,7 +442,7 @@ namespace Assets.Scripts.DayLevelsManagerNS {
 
 				}
 
-				File.Create(key);
+				File.Create(key).Close();
 
 			}
 		}
@@ -465,8 +465,9 @@ namespace Assets.Scripts.DayLevelsManagerNS {
 			string sdata = null;
 
 			try {
-				StreamReader sr = new StreamReader(fname);
-				sdata = sr.ReadToEnd();
+				using (StreamReader sr = new StreamReader(fname)) {
+					sdata = sr.ReadToEnd();
+				}
 			}
 			catch (Exception e) {
 				sdata = null;
