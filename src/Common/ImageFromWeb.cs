@@ -92,9 +92,9 @@ namespace Common {
 			if(curImageScript != null) {
 				if(success == true) {
 					try {
-						Texture2D text = LoadTexture(localpath);
-						if(text != null && !(text.width == 8 && text.height == 8)) {
-							spriteToSet = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(0, 0));
+						Texture2D texture = LoadTexture(localpath);
+						if(texture != null && !(texture.width == 8 && texture.height == 8)) {
+							spriteToSet = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
 
 						}
 					} catch(Exception e) {
