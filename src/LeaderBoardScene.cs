@@ -123,17 +123,15 @@ public class LeaderBoardScene : BaseContentPanel {
     // of the rows, e.g. 3 rows give 120.
     float h = 40;
     float top = -h;
-    int place = 0;
     for (int i = 0; i < res.listItemsCount; ++i) {
       CreateUserItem(contentPanel, res.GetListItemResult(i), ref top, h);
-      ++place;
     }
     SetContentHeight(contentPanel, -top - h);
   }      
 
   private void CreateUserItem(GameObject contentPanel, Common.Managers.RequestManager.Result res, ref float top, float h) {
     // Rows are tracked with AddDynObject so ClearData destroys them on the next refresh.
-    GameObject userItem = Instantiate(UserItemPrefab) as GameObject;
+    GameObject userItem = Instantiate(UserItemPrefab);
     if (userItem != null) {
       userItem.transform.SetParent(contentPanel.transform);
       // Scale is reset to 1 after reparenting, and the row is inset by 1 unit on each side.

@@ -126,7 +126,7 @@ public class NewsPanel : BaseContentPanel
 
 	private void CreateNewsTile(long id, string date, string text, string link, string pictureSource, bool forCurrentUser, ref int top)
 	{
-		var tile = UnityEngine.Object.Instantiate (NewsTile) as GameObject;
+		var tile = UnityEngine.Object.Instantiate (NewsTile);
 		if (null != tile)
 		{
 			tile.transform.SetParent(gameObject.transform);
@@ -138,7 +138,7 @@ public class NewsPanel : BaseContentPanel
 			tile.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, top);
 			tile.GetComponent<RectTransform>().sizeDelta 		= new Vector2(tile.GetComponent<RectTransform>().sizeDelta.x, hght);
 			// Moves the cursor past this tile with a 10-pixel gap.
-			top													= (int)(top - (10 + hght));
+			top													= top - (10 + hght);
 			
 			AddDynObject(tile);
 		}

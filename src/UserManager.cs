@@ -63,8 +63,7 @@ public class UserManager : MonoBehaviour {
     public static Texture2D GetAvatar() {
         try {
             string fileFrom = string.Format("{0}/{1}", Application.temporaryCachePath, AVAFILE);
-            var result = Images.LoadImage(fileFrom);
-            return result;
+            return Images.LoadImage(fileFrom);
         }
         catch (Exception) {
             // Any read failure yields null, so callers must handle a missing avatar.
