@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of shared/JOBS.md, through the example as it joins the game's code.</summary>
+/// <summary>One test for each thing the game does, through the example as it joins the game's code.</summary>
 public class JobTests
 {
     static readonly string Avatar = Path.Combine(Harness.Data, "image", "user", "anna.png");
